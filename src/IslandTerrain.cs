@@ -93,10 +93,10 @@ public class IslandTerrain : MonoBehaviour {
 
 
         float distOrigin = Vector2.Distance(noiseVec, origin);
-        // Falloff applies to the distance only, not to the radius. For example, with d=4,
-        // DeformFalloff=0.5 and islandRadius=10, the factor is 2/10=0.2.
-        distOrigin = Mathf.Pow(distOrigin, DeformFalloff);
-        return Mathf.Lerp(noise, 0.0f, distOrigin / islandRadius);
+        // Falloff applies to the distance's share of the radius. For example, with d=4,
+        // DeformFalloff=0.5 and islandRadius=16, the factor is (4/16)^0.5=0.5.
+        distOrigin = Mathf.Pow(distOrigin / islandRadius, DeformFalloff);
+        return Mathf.Lerp(noise, 0.0f, distOrigin);
     }
 
     /// <summary>
