@@ -191,7 +191,7 @@ public class ProceduralBush : MonoBehaviour
             int endInd = spawnedVertsCount + offset;
 
             batchDataList.Add(GetBatchData(startInd, endInd));
-            spawnedVertsCount += 1024;
+            spawnedVertsCount += offset;
         }
     }
 
