@@ -1,0 +1,7 @@
+public enum ControllerState
+{
+    Idle,
+    Move,
+    Pickup,
+    Drop
+}

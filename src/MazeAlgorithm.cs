@@ -1,0 +1,8 @@
+namespace DefaultNamespace
+{
+    public enum MazeAlgorithm
+    {
+        BinaryTree,
+        Sidewinder
+    }
+}
