@@ -13,12 +13,14 @@ public class CircleDeform : MonoBehaviour
     
     Mesh mesh;
     Vector3[] originalVertices, vertices, normals;
+    float radiusLimit;
     
     void Start()
     {
         // The mesh property gives a per-object copy, so the shared asset stays unchanged.
         mesh = GetComponent<MeshFilter>().mesh; // get access to the mesh
         originalVertices = mesh.vertices; // keep a original unmodified copy of the vertices
+        radiusLimit = mesh.bounds.size.z/2; // the unbent depth, so live updates cannot grow Radius
 
         Deform(); // run the deform for the first time
 
@@ -36,7 +38,6 @@ public class CircleDeform : MonoBehaviour
 
         // Radius is held at no less than half the mesh depth, so the bend cannot fold through
         // itself.
-        float radiusLimit = mesh.bounds.size.z/2;
         if (Radius < radiusLimit) Radius = radiusLimit;
 
         for (int i = 0; i < vertices.Length; i++)
