@@ -113,7 +113,7 @@ public class CameraFollow : MonoBehaviour
         cam.orthographicSize = Zoom;
         
         // cache pos in case we switch to smooth
-        pos = transform.position;
+        pos = Target.transform.position;
     }
 
     Quaternion GetTargetRotation(float height, float rotation)
