@@ -97,7 +97,7 @@ public class ProceduralBush : MonoBehaviour
 
     /// <summary>
     /// Called while the bush is selected in the editor. Any detected change restarts the countdown,
-    /// and the rebuild happens only once it drops below zero. With 0.1 s at 60 fps, that is about
+    /// and the rebuild happens once it reaches zero. With 0.1 s at 60 fps, that is about
     /// six frames after the last edit, so dragging a slider rebuilds once rather than every frame.
     /// </summary>
     void InteractiveUpdate()
@@ -131,7 +131,7 @@ public class ProceduralBush : MonoBehaviour
         {
             interactiveUpdateTimer -= Time.deltaTime;
 
-            if (interactiveUpdateTimer < 0)
+            if (interactiveUpdateTimer <= 0)
                 BuildBatchDataList();
         }
     }
