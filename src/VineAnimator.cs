@@ -16,7 +16,7 @@ public class VineAnimator : MonoBehaviour
     /// Rest points are captured once. Update offsets from them each frame, so noise never
     /// accumulates.
     /// </summary>
-    private void Awake()
+    private void Start()
     {
         bezierCurve = GetComponent<BezierCurve>();
 
