@@ -1,69 +1,83 @@
-// Stand-in for the Unity engine: Bounds, Ray, Plane (real math).
+// Stand-in for the Unity engine: Color, Bounds, Ray, Plane (real math).
 using System;
-using System.Globalization;
 
-namespace UnityEngine {
-    public struct Bounds {
-        Vector3 m_center, m_extents;
+namespace UnityEngine
+{
+    public struct Color
+    {
+        public float r, g, b, a;
 
-        public Bounds(Vector3 center, Vector3 size) { m_center = center; m_extents = size * 0.5f; }
+        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
-        public Vector3 center { get => m_center; set => m_center = value; }
-        public Vector3 size { get => m_extents * 2f; set => m_extents = value * 0.5f; }
-        public Vector3 extents { get => m_extents; set => m_extents = value; }
-        public Vector3 min => m_center - m_extents;
-        public Vector3 max => m_center + m_extents;
+        public static Color white => new Color(1, 1, 1, 1);
+        public static Color red => new Color(1, 0, 0, 1);
+        public static Color green => new Color(0, 1, 0, 1);
 
-        public void SetMinMax(Vector3 min, Vector3 max) {
-            m_extents = (max - min) * 0.5f;
-            m_center = min + m_extents;
+        public static Color Lerp(Color x, Color y, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
         }
 
-        public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+        public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
+    }
 
-        public static bool operator ==(Bounds a, Bounds b) => a.m_center == b.m_center && a.m_extents == b.m_extents;
+    public struct Bounds
+    {
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            this.center = center;
+            this.size = size;
+        }
+
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; }
+        public Vector3 min => center - size / 2;
+        public Vector3 max => center + size / 2;
+
+        public void Encapsulate(Vector3 point)
+        {
+            Vector3 low = Vector3.Min(min, point), high = Vector3.Max(max, point);
+            center = (low + high) / 2;
+            size = high - low;
+        }
+
+        public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.size == b.size;
         public static bool operator !=(Bounds a, Bounds b) => !(a == b);
-
-        public override bool Equals(object obj) => obj is Bounds o && m_center.Equals(o.m_center) && m_extents.Equals(o.m_extents);
-        public override int GetHashCode() => HashCode.Combine(m_center, m_extents);
-        public override string ToString() => $"Center: {m_center}, Extents: {m_extents}";
     }
 
-    public struct Ray {
-        Vector3 m_origin, m_direction;
+    public struct Ray
+    {
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            this.origin = origin;
+            this.direction = direction.normalized;
+        }
 
-        public Ray(Vector3 origin, Vector3 direction) { m_origin = origin; m_direction = direction.normalized; }
+        public Vector3 origin { get; }
+        public Vector3 direction { get; }
 
-        public Vector3 origin { get => m_origin; set => m_origin = value; }
-        public Vector3 direction { get => m_direction; set => m_direction = value.normalized; }
-
-        public Vector3 GetPoint(float distance) => m_origin + m_direction * distance;
-
-        public override string ToString() => $"Origin: {m_origin}, Dir: {m_direction}";
+        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
-    public struct Plane {
-        Vector3 m_normal;
-        float m_distance;
+    public struct Plane
+    {
+        readonly Vector3 normal;
+        readonly float distance;
 
         // The plane holds the points p with Dot(normal, p) + distance == 0.
-        public Plane(Vector3 inNormal, Vector3 inPoint) {
-            m_normal = Vector3.Normalize(inNormal);
-            m_distance = -Vector3.Dot(m_normal, inPoint);
+        public Plane(Vector3 inNormal, Vector3 inPoint)
+        {
+            normal = Vector3.Normalize(inNormal);
+            distance = -Vector3.Dot(normal, inPoint);
         }
 
-        public Vector3 normal { get => m_normal; set => m_normal = value; }
-        public float distance { get => m_distance; set => m_distance = value; }
-
-        // enter: distance along the ray to the plane (negative when the plane is behind the ray).
-        public bool Raycast(Ray ray, out float enter) {
-            float along = Vector3.Dot(ray.direction, m_normal);
-            if (MathF.Abs(along) < 1e-6f) { enter = 0f; return false; }
-            enter = -(Vector3.Dot(ray.origin, m_normal) + m_distance) / along;
-            return enter > 0f;
+        // enter: the distance along the ray to the plane, negative when the plane is behind it.
+        public bool Raycast(Ray ray, out float enter)
+        {
+            float along = Vector3.Dot(ray.direction, normal);
+            enter = MathF.Abs(along) < 1e-6f ? 0 : -(Vector3.Dot(ray.origin, normal) + distance) / along;
+            return enter > 0;
         }
-
-        public override string ToString() =>
-            string.Format(CultureInfo.InvariantCulture, "(normal:{0}, distance:{1:F2})", m_normal, m_distance);
     }
 }

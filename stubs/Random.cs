@@ -1,48 +1,43 @@
-// Stand-in for the Unity engine: Random (xorshift128; saving and restoring state replays a sequence).
-namespace UnityEngine {
-    public static class Random {
-        [System.Serializable]
-        public struct State {
-            public int s0, s1, s2, s3;
+// Stand-in for the Unity engine: Random (xorshift128; restoring a saved state replays its sequence).
+namespace UnityEngine
+{
+    public static class Random
+    {
+        public struct State
+        {
+            internal uint s0, s1, s2, s3;
         }
 
-        static State s_state = Seeded(System.Environment.TickCount);
+        public static State state = Seeded(System.Environment.TickCount);
 
-        public static State state { get => s_state; set => s_state = value; }
+        public static void InitState(int seed) => state = Seeded(seed);
 
-        public static void InitState(int seed) => s_state = Seeded(seed);
-
-        static State Seeded(int seed) {
-            var st = new State();
-            uint v = unchecked((uint)seed);
-            st.s0 = (int)v;
-            v = unchecked(1812433253u * (v ^ (v >> 30)) + 1u); st.s1 = unchecked((int)v);
-            v = unchecked(1812433253u * (v ^ (v >> 30)) + 2u); st.s2 = unchecked((int)v);
-            v = unchecked(1812433253u * (v ^ (v >> 30)) + 3u); st.s3 = unchecked((int)v);
-            return st;
+        static State Seeded(int seed)
+        {
+            var s = new State { s0 = unchecked((uint)seed) };
+            s.s1 = unchecked(1812433253u * (s.s0 ^ (s.s0 >> 30)) + 1);
+            s.s2 = unchecked(1812433253u * (s.s1 ^ (s.s1 >> 30)) + 2);
+            s.s3 = unchecked(1812433253u * (s.s2 ^ (s.s2 >> 30)) + 3);
+            return s;
         }
 
-        static uint Next() {
-            uint x = unchecked((uint)s_state.s0), w = unchecked((uint)s_state.s3);
-            uint t = x ^ (x << 11);
-            s_state.s0 = s_state.s1;
-            s_state.s1 = s_state.s2;
-            s_state.s2 = s_state.s3;
-            w = w ^ (w >> 19) ^ t ^ (t >> 8);
-            s_state.s3 = unchecked((int)w);
-            return w;
+        static uint Next()
+        {
+            uint t = state.s0 ^ (state.s0 << 11);
+            state.s0 = state.s1;
+            state.s1 = state.s2;
+            state.s2 = state.s3;
+            state.s3 = state.s3 ^ (state.s3 >> 19) ^ t ^ (t >> 8);
+            return state.s3;
         }
 
-        // Float in [0, 1], both ends included.
+        // A float in [0, 1], both ends included.
         public static float value => (Next() & 0x7FFFFF) / 8388607f;
 
-        // Integer in [min, max); min when max <= min.
-        public static int Range(int min, int max) {
-            if (max <= min) return min;
-            return (int)(min + (long)(Next() % (ulong)((long)max - min)));
-        }
+        // An int in [min, max); min when max <= min.
+        public static int Range(int min, int max) => max <= min ? min : (int)(min + Next() % (uint)(max - min));
 
-        // Float in [min, max], both ends included.
+        // A float in [min, max], both ends included.
         public static float Range(float min, float max) => min + (max - min) * value;
     }
 }

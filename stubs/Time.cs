@@ -1,8 +1,9 @@
-// Stand-in for the Unity engine: Time (the host's frame loop sets these).
-namespace UnityEngine {
-    public static class Time {
+// Stand-in for the Unity engine: Time (HOST: the frame loop sets these, and tests may).
+namespace UnityEngine
+{
+    public static class Time
+    {
         public static float deltaTime;
         public static float time;
-        public static int frameCount;
     }
 }
