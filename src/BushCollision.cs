@@ -49,7 +49,7 @@ public class BushCollision : MonoBehaviour {
             return;
         }
         emissionTimer = EmissionRate;
-        SpawnLeafParticles(hit.point, hit.transform.position);
+        SpawnLeafParticles(hit.point, hit.controller.transform.position);
     }
 
     private void OnDrawGizmos() {

@@ -8,8 +8,8 @@ public class BushTests : SceneTest
 {
     public class Spy : MonoBehaviour
     {
-        public static List<(float, Vector3)> Log = new();
-        void Awake() => Log.Add((Time.time, transform.position));
+        public static List<(float, Vector3, Vector3)> Log = new();
+        void Awake() => Log.Add((Time.time, transform.position, transform.forward));
     }
 
     [Theory]
@@ -125,7 +125,7 @@ public class BushTests : SceneTest
         for (int i = 0; i < 60; i++) Engine.RunFrame(0.02f);
         Assert.InRange(Spy.Log.Count, 8, 10);
         for (int i = 0; i < Spy.Log.Count; i++)
-            Assert.True((Spy.Log[i].Item2 - new Vector3(0, 1, 1)).magnitude < 1e-4f && (i == 0 || Spy.Log[i].Item1 - Spy.Log[i - 1].Item1 > 0.0999f));
+            Assert.True((Spy.Log[i].Item2 - new Vector3(0, 1, 1)).magnitude < 1e-4f && Spy.Log[i].Item3.z < -0.99f && (i == 0 || Spy.Log[i].Item1 - Spy.Log[i - 1].Item1 > 0.0999f));
         var size = bush.GetComponent<RoundedCube>().Size = new Vector3(3, 1, 2);
         bush.SendMessage("OnDrawGizmos");
         Assert.Equal(size, bush.GetComponent<BoxCollider>().size);
