@@ -208,7 +208,7 @@ public class Maze : MonoBehaviour
         var pos = position;
         // Boundary must carry RoundedCube, BoxCollider and ProceduralBush components, or the calls
         // below throw.
-        var b = Instantiate(Boundary, pos, parent.rotation);
+        var b = Instantiate(Boundary, pos, Quaternion.identity);
         // Six subdivisions per unit; a side of 4 gets 24 and one of 1 gets 6.
         const int kSubDiv = 6;
         b.name = name;

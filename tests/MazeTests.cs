@@ -16,10 +16,10 @@ public class MazeTests : SceneTest
     }
 
     // 5 by 4 cells at (7, 0, -3); cell i is column i % 5, row i / 5.
-    static Maze Build(MazeAlgorithm a, int seed)
+    static Maze Build(MazeAlgorithm a, int seed, float turn)
     {
         Random.InitState(seed);
-        var m = new GameObject("Maze") { transform = { position = new Vector3(7, 0, -3) } }.AddComponent<Maze>();
+        var m = new GameObject("Maze") { transform = { position = new Vector3(7, 0, -3), rotation = Quaternion.Euler(0, turn, 0) } }.AddComponent<Maze>();
         (m.Algorithm, m.MazeSize, m.CreateDoorAtExit, m.Door) = (a, new Vector2Int(5, 4), true, Prefab("Door"));
         m.Boundary = Prefab("Boundary", typeof(RoundedCube), typeof(ProceduralBush), typeof(BoxCollider));
         m.TextCounter = Prefab("TextCounter", typeof(TextCounter), typeof(TextMeshPro));
@@ -40,13 +40,13 @@ public class MazeTests : SceneTest
     }
 
     [Theory]
-    [InlineData(MazeAlgorithm.BinaryTree, 1)]
-    [InlineData(MazeAlgorithm.BinaryTree, 2)]
-    [InlineData(MazeAlgorithm.Sidewinder, 1)]
-    [InlineData(MazeAlgorithm.Sidewinder, 2)]
-    public void StartBuildsAPerfectMazeWithWallsDoorStepsAndGizmos(MazeAlgorithm a, int seed)
+    [InlineData(MazeAlgorithm.BinaryTree, 1, 0)]
+    [InlineData(MazeAlgorithm.BinaryTree, 2, 90)]
+    [InlineData(MazeAlgorithm.Sidewinder, 1, 0)]
+    [InlineData(MazeAlgorithm.Sidewinder, 2, 90)]
+    public void StartBuildsAPerfectMazeWithWallsDoorStepsAndGizmos(MazeAlgorithm a, int seed, float turn)
     {
-        var m = Build(a, seed);
+        var m = Build(a, seed, turn);
         var group = m.transform.Find("cellGroup");
         Transform Cell(int i) => group.Find($"cell_x{i % 5}_y{i / 5}");
         bool Wall(int i, string side) => Cell(i).Find("boundary_" + side) != null;
@@ -66,6 +66,7 @@ public class MazeTests : SceneTest
                 var cube = w.GetComponent<RoundedCube>();
                 Assert.Equal((size, new Vector3Int((int)size.x * 6, 12, (int)size.z * 6), 2, 0.8f, size - Vector3.one * 0.025f),
                     (cube.Size, cube.Subdivisions, cube.Roundness, w.GetComponent<ProceduralBush>().Flatten, w.GetComponent<BoxCollider>().size));
+                Assert.True((w.forward - m.transform.forward).magnitude < 1e-4f);
                 walls++;
             }
         }
@@ -80,7 +81,7 @@ public class MazeTests : SceneTest
             var step = Cell(i).Find("TextCounter(Clone)")?.GetComponent<TextMeshPro>().text;
             Assert.Equal(steps[i] + toExit[i] == steps[exit] ? $"{steps[i]}" : null, step);
         }
-        Assert.Equal(new Vector3(0, 0, 1.5f), Cell(exit).Find("door_exit").localPosition);
+        Assert.True((Cell(exit).Find("door_exit").localPosition - new Vector3(0, 0, 1.5f)).magnitude < 1e-4f);
         Assert.Equal(16 + 31 - 19, walls); // outer edges less entry and exit, inner edges less passages
         Engine.RunFrame(0.02f); // Start draws as well in the walls' first frame
         Engine.RunFrame(0.02f); // a leaf on each of a wall's 1184 vertices
@@ -90,6 +91,6 @@ public class MazeTests : SceneTest
         m.gameObject.SendMessage("OnDrawGizmos");
         Assert.True(group == null && m.transform.Find("cellGroup").childCount == 20);
         Assert.Equal(20, Gizmos.Calls.Count(k => k.kind == "WireCube" && k.size == Vector3.one * 2 && k.points[0].y == 1));
-        Assert.Contains(Gizmos.Calls, k => k.points[0] == new Vector3(1, 1, 1.5f));
+        Assert.Contains(Gizmos.Calls, k => (k.points[0] - m.transform.TransformPoint(new Vector3(-6, 1, 4.5f))).magnitude < 1e-4f);
     }
 }
