@@ -111,7 +111,7 @@ public class ScatterOnCurve : MonoBehaviour {
             // rng[i] is in [0,1), so each axis gets a random share of RandomRotation.
             Quaternion randomRotOffset = quaternion.Euler(Mathf.Deg2Rad * rng[i] * RandomRotation);
 
-            Quaternion rot = alignRotation * transform.localRotation * rotationOffset * randomRotOffset;
+            Quaternion rot = transform.rotation * alignRotation * rotationOffset * randomRotOffset;
             // The curve position is local, so it is converted to world space. Matrices passed to
             // DrawMeshInstanced are in world space.
             Vector3 randomOffset = transform.TransformPoint(bezierCurve.PositionAt(t));

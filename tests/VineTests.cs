@@ -124,8 +124,10 @@ public class VineTests : SceneTest
         for (int i = 0; i < 32; i++) Near(rays[i].points[1] - rays[i].points[0], mesh.normals[i] * 0.5f);
     }
 
-    [Fact]
-    public void ScatterOnCurve_DrawsItsInstancesAlongTheCurve()
+    [Theory]
+    [InlineData(0)]
+    [InlineData(90)]
+    public void ScatterOnCurve_DrawsItsInstancesAlongTheCurve(float turn)
     {
         var go = Make<ScatterOnCurve>(g =>
         {
@@ -133,13 +135,13 @@ public class VineTests : SceneTest
             (s.ScatterStart, s.ScatterEnd, s.CutoffStart, s.CutoffEnd) = (0.2f, 0.6f, 0.35f, 0.45f);
             (s.OffsetBase, s.OffsetTip, s.Rotation, s.ScaleBase, s.ScaleTip) = (Vector3.right, Vector3.forward, new Vector3(0, 90, 0), 1, 2);
         });
-        go.transform.position = new Vector3(1, 2, 3);
+        (go.transform.position, go.transform.rotation) = (new Vector3(1, 2, 3), Quaternion.Euler(0, turn, 0));
         Run(2);
         var call = Graphics.Calls.Single();
         Assert.True(call.material == G<ScatterOnCurve>(go).Material && call.material.enableInstancing);
         Assert.True(call.matrices[0] == default && call.matrices[2] == default);
         var c = G<BezierCurve>(go);
-        var rot = Quaternion.FromToRotation(Vector3.up, c.TangentAt(0.4f)) * Quaternion.Euler(0, 90, 0);
+        var rot = go.transform.rotation * Quaternion.FromToRotation(Vector3.up, c.TangentAt(0.4f)) * Quaternion.Euler(0, 90, 0);
         var pos = go.transform.TransformPoint(c.PositionAt(0.4f)) + rot * Vector3.Lerp(Vector3.right, Vector3.forward, 0.4f);
         Assert.Equal(R(Matrix4x4.TRS(pos, rot, Vector3.one * 1.4f)), R(call.matrices[1]));
     }
