@@ -43,13 +43,14 @@ public class DeformAndShaderTests : SceneTest
     });
 
     [Theory]
-    [InlineData(2f, 2f)]
-    [InlineData(0.2f, 0.5f)]
-    public void CircleDeformBendsItsOwnCopyAroundACircleOfRadiusAtLeastHalfTheDepth(float radius, float used)
+    [InlineData(2f, 2f, 90f)]
+    [InlineData(0.2f, 0.5f, 0f)]
+    public void CircleDeformBendsItsOwnCopyAroundACircleOfRadiusAtLeastHalfTheDepth(float radius, float used, float tilt)
     {
         var shared = Strip();
         var o = shared.vertices;
         var d = Place<CircleDeform>(shared);
+        d.transform.rotation = Quaternion.Euler(tilt, 0, 0);
         d.Amount = 25;
         d.Radius = radius;
         Engine.RunFrame(0.1f);
