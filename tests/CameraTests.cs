@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static PlayerTests;
 
 public class CameraTests : SceneTest
 {
@@ -19,18 +20,6 @@ public class CameraTests : SceneTest
     Transform Cam => follow.transform;
     float Size => follow.GetComponent<Camera>().orthographicSize;
 
-    static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"{expected} vs {actual}");
-
-    static void Frames(int n) { for (int i = 0; i < n; i++) Engine.RunFrame(1 / 60f); }
-
-    static GameObject Box(Vector3 at, Vector3 size)
-    {
-        var g = new GameObject("Box");
-        g.transform.position = at;
-        g.AddComponent<BoxCollider>().size = size;
-        return g;
-    }
-
     [Fact]
     public void SnapsToItsTargetInEditMode()
     {
@@ -38,7 +27,7 @@ public class CameraTests : SceneTest
         follow.HeightAngle = 30;
         follow.RotationAngle = 90;
         follow.Zoom = 7;
-        Frames(1);
+        Run(1);
         Near(new Vector3(-0.866f, -0.5f, 0), Cam.forward);
         Near(new Vector3(18.32f, 10, 2), Cam.position);
         Assert.Equal(7, Size);
@@ -47,13 +36,13 @@ public class CameraTests : SceneTest
     [Fact]
     public void EasesTowardItsTargetInPlay()
     {
-        Frames(1);
+        Run(1);
         var start = Cam.position;
         Near(new Vector3(11, 14.142f, -8), start);
         target.transform.position += Vector3.right * 5;
-        Frames(1);
+        Run(1);
         Assert.InRange(Cam.position.x - start.x, 0.01f, 4.9f);
-        Frames(120);
+        Run(120);
         Near(start + Vector3.right * 5, Cam.position);
     }
 
@@ -61,17 +50,17 @@ public class CameraTests : SceneTest
     public void SettersChangeTheGoalsAndSetToDefaultsRestoresThoseOfStart()
     {
         Application.isPlaying = false;
-        Frames(1);
+        Run(1);
         var home = Cam.position;
         follow.SetTarget(new GameObject("Other"));
         follow.SetHeight(60);
         follow.SetRotation(0);
         follow.SetZoom(3);
-        Frames(1);
+        Run(1);
         Near(new Vector3(0, 17.32f, -10), Cam.position);
         Assert.Equal(3, Size);
         follow.SetToDefaults();
-        Frames(1);
+        Run(1);
         Near(home, Cam.position);
         Assert.Equal(5, Size);
     }
@@ -80,9 +69,9 @@ public class CameraTests : SceneTest
     public void TurnsTheShortWayRound()
     {
         follow.RotationAngle = 350;
-        Frames(1);
+        Run(1);
         follow.SetRotation(10);
-        Frames(1);
+        Run(1);
         Assert.InRange(Cam.forward.x, -0.13f, 0.13f);
     }
 
@@ -103,14 +92,14 @@ public class CameraTests : SceneTest
         zone.SetActive(true);
         var player = new GameObject("Player") { tag = tag };
         player.AddComponent<CharacterController>();
-        Frames(1);
+        Run(1);
         player.transform.position = new Vector3(11.5f, 1, 0);
-        Frames(1);
+        Run(1);
         bool on = tag == "Player";
         Assert.Equal(on && t ? new Vector3(10, 0, 3) : target.transform.position, follow.Target.transform.position);
         Assert.Equal((on && h ? 10 : 45, on && r ? 20 : 45, on && z ? 2 : 5), (follow.HeightAngle, follow.RotationAngle, follow.Zoom));
         player.transform.position = Vector3.zero;
-        Frames(1);
+        Run(1);
         Assert.Equal((target, 45f, 45f, 5f), (follow.Target, follow.HeightAngle, follow.RotationAngle, follow.Zoom));
     }
 
@@ -129,9 +118,9 @@ public class CameraTests : SceneTest
         var plane = new GameObject("ShadowPlane");
         plane.transform.SetParent(blob.transform, false);
         blob.AddComponent<BlobShadow>().ShadowPlane = plane;
-        Frames(1);
+        Run(1);
         parent.transform.position = new Vector3(x, 2, 0);
-        Frames(1);
+        Run(1);
         Near(new Vector3(x, y, 0), plane.transform.position);
     }
 }

@@ -27,7 +27,7 @@ public class PlayerTests : SceneTest
         cam.RotationAngle = 0;
     }
 
-    static GameObject Box(Vector3 at, Vector3 size)
+    internal static GameObject Box(Vector3 at, Vector3 size)
     {
         var g = new GameObject("Box");
         g.transform.position = at;
@@ -35,7 +35,7 @@ public class PlayerTests : SceneTest
         return g;
     }
 
-    static void Run(int frames, params KeyCode[] keys)
+    internal static void Run(int frames, params KeyCode[] keys)
     {
         foreach (var k in keys) Input.SetKey(k, true);
         for (int i = 0; i < frames; i++) Engine.RunFrame(1 / 60f);
@@ -44,7 +44,7 @@ public class PlayerTests : SceneTest
 
     Vector3 At => player.transform.position;
 
-    static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"{expected} vs {actual}");
+    internal static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"{expected} vs {actual}");
 
     PickupItem Item(float z)
     {
