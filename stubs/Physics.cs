@@ -80,7 +80,7 @@ namespace UnityEngine
                 {
                     controller = this,
                     collider = other,
-                    point = Vector3.Max(ob.min, Vector3.Min(ob.max, bounds.center)),
+                    point = Physics.ClosestPoint(ob, bounds.center),
                 };
                 gameObject.SendMessage("OnControllerColliderHit", hit, SendMessageOptions.DontRequireReceiver);
             }
@@ -130,6 +130,9 @@ namespace UnityEngine
             return true;
         }
 
+        // The point of the box nearest to point; point itself when it is inside.
+        internal static Vector3 ClosestPoint(Bounds b, Vector3 point) => Vector3.Max(b.min, Vector3.Min(b.max, point));
+
         public static bool Raycast(Ray ray) => RaycastAll(ray.origin, ray.direction, Mathf.Infinity).Length > 0;
 
         // A ray that starts inside a box does not hit it; triggers are hit too.
@@ -164,11 +167,7 @@ namespace UnityEngine
 
         public static Collider[] OverlapSphere(Vector3 position, float radius)
         {
-            return Colliders().FindAll(c =>
-            {
-                var b = c.bounds;
-                return Vector3.Distance(position, Vector3.Max(b.min, Vector3.Min(b.max, position))) <= radius;
-            }).ToArray();
+            return Colliders().FindAll(c => Vector3.Distance(position, ClosestPoint(c.bounds, position)) <= radius).ToArray();
         }
 
         // After each frame's Updates: each trigger against every other collider.
