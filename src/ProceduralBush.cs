@@ -253,7 +253,7 @@ public class ProceduralBush : MonoBehaviour
         mpb.SetVectorArray("_SpringTip", uv1);
         mpb.SetVectorArray("_SummerTip", uv2);
         mpb.SetVectorArray("_AutumnTip", uv3);
-        mpb.SetVectorArray("_WinterTIp", uv4);
+        mpb.SetVectorArray("_WinterTip", uv4);
 
         // Return new matrices in tuple
         return new Tuple<Matrix4x4[], int, MaterialPropertyBlock>(matrices, batchCount, mpb);

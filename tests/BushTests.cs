@@ -66,7 +66,7 @@ public class BushTests : SceneTest
             foreach (var k in Graphics.Calls)
             {
                 Assert.InRange(k.matrices.Length, 1, 1023);
-                foreach (var s in new[] { "_SpringTip", "_SummerTip", "_AutumnTip", "_WinterTIp" })
+                foreach (var s in new[] { "_SpringTip", "_SummerTip", "_AutumnTip", "_WinterTip" })
                     Assert.Equal(k.matrices.Length, k.properties.GetVectorArray(s).Length);
                 var mat = k.material;
                 Assert.Equal((Color.green, 2, new Vector4(5, 5, 5, 0)), (mat.GetColor("_WinterBase"), mat.GetInt("_Season"), mat.GetVector("_WindSpeed")));
