@@ -92,7 +92,7 @@ public class PlayerController : MonoBehaviour
         }
 
         // Check for pickup input
-        if (Input.GetMouseButton(1) || Input.GetKeyDown(KeyCode.Space))
+        if (Input.GetMouseButtonDown(1) || Input.GetKeyDown(KeyCode.Space))
         {
             if (heldItem == null)
             {

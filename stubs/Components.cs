@@ -62,7 +62,6 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), heldLastFrame = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
-        static readonly HashSet<int> buttons = new HashSet<int>();
 
         public static Vector3 mousePosition;
 
@@ -71,7 +70,10 @@ namespace UnityEngine
         // True in the first frame that a key is held.
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 
-        public static bool GetMouseButton(int button) => buttons.Contains(button);
+        // Mouse buttons are held and pressed as the keys Mouse0, Mouse0 + 1 and so on.
+        public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
+
+        public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
 
         // HOST
         public static void SetKey(KeyCode key, bool pressed)
@@ -81,11 +83,7 @@ namespace UnityEngine
         }
 
         // HOST
-        public static void SetMouseButton(int button, bool pressed)
-        {
-            if (pressed) buttons.Add(button);
-            else buttons.Remove(button);
-        }
+        public static void SetMouseButton(int button, bool pressed) => SetKey(KeyCode.Mouse0 + button, pressed);
 
         internal static void NextFrame()
         {
@@ -101,12 +99,11 @@ namespace UnityEngine
             held.Clear();
             heldLastFrame.Clear();
             down.Clear();
-            buttons.Clear();
             mousePosition = Vector3.zero;
         }
     }
 
-    public enum KeyCode { Space, A, D, S, W }
+    public enum KeyCode { Space, A, D, S, W, Mouse0 }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 

@@ -118,7 +118,7 @@ public class PlayerTests : SceneTest
         void Press()
         {
             Input.SetMouseButton(1, button);
-            Run(1, button ? new KeyCode[0] : new[] { KeyCode.Space });
+            Run(2, button ? new KeyCode[0] : new[] { KeyCode.Space });
             Input.SetMouseButton(1, false);
         }
         Press();
