@@ -25,6 +25,10 @@ public class ShaderManager : MonoBehaviour
 
     private int seedCount = 0;
     /// <summary>
+    /// The seed arrays always hold this many entries, the longest array a Unity shader takes.
+    /// </summary>
+    const int MAX_SEEDS = 1023;
+    /// <summary>
     /// Property IDs are resolved once here so the per-frame uploads skip string hashing.
     /// </summary>
     private int seedOutlineColorsID = Shader.PropertyToID("_SeedOutlineColors");
@@ -82,11 +86,11 @@ public class ShaderManager : MonoBehaviour
         
         // Arrays are reallocated on every call, so adding or removing seeds is picked up
         // immediately.
-        seedCount = Seeds.Length;
-        seedPositions = new Vector4[seedCount];
-        seedSeasons = new float[seedCount];
-        seedRadii = new float[seedCount];
-        seedOutlineColors = new Vector4[seedCount];
+        seedCount = Mathf.Min(Seeds.Length, MAX_SEEDS);
+        seedPositions = new Vector4[MAX_SEEDS];
+        seedSeasons = new float[MAX_SEEDS];
+        seedRadii = new float[MAX_SEEDS];
+        seedOutlineColors = new Vector4[MAX_SEEDS];
 
         for (var i = 0; i < seedCount; i++)
         {
@@ -103,8 +107,8 @@ public class ShaderManager : MonoBehaviour
             seedOutlineColors[i] = si.EdgeColor;
         }
       
-        // Unity fixes a global array's length at its first upload, so a later, larger seed count
-        // is cut to that first size.
+        // Unity fixes a global array's length at its first upload, so the arrays go up at their
+        // full length from the first call, and seeds added later still fit.
         Shader.SetGlobalFloatArray(seedRadiiID, seedRadii);
         Shader.SetGlobalInt(seedCountID, seedCount);
         Shader.SetGlobalVectorArray(seedPositionsID, seedPositions);

@@ -89,8 +89,16 @@ namespace UnityEngine
         public static void SetGlobalInt(int id, int value) => globals[id] = value;
         public static void SetGlobalFloat(int id, float value) => globals[id] = value;
         public static void SetGlobalVector(int id, Vector4 value) => globals[id] = value;
-        public static void SetGlobalFloatArray(int id, float[] values) => globals[id] = values.Clone();
-        public static void SetGlobalVectorArray(int id, Vector4[] values) => globals[id] = values.Clone();
+        public static void SetGlobalFloatArray(int id, float[] values) => SetGlobalArray(id, values);
+        public static void SetGlobalVectorArray(int id, Vector4[] values) => SetGlobalArray(id, values);
+
+        // As in Unity, the first upload fixes an array's length: a longer one is cut to it, and a
+        // shorter one leaves the entries past its end as they were.
+        static void SetGlobalArray<T>(int id, T[] values)
+        {
+            if (globals.TryGetValue(id, out var old) && old is T[] kept) Array.Copy(values, kept, Math.Min(values.Length, kept.Length));
+            else globals[id] = values.Clone();
+        }
 
         // HOST: read the globals back.
         public static int GetGlobalInt(int id) => (int)globals[id];

@@ -150,10 +150,10 @@ public class DeformAndShaderTests : SceneTest
         Assert.Equal((Vector4)Color.green, Shader.GetGlobalVector(Ids[1]));
         Assert.Equal(new[] { 0.2f, 0.3f, 4, 5, 0.6f, 7 }, Ids[2..8].Select(Shader.GetGlobalFloat));
         Assert.Equal(2, Shader.GetGlobalInt(Ids[8]));
-        Assert.Equal(new Vector4[] { new Vector3(1, 2, 3), new Vector3(-4, 0, 6) }, Shader.GetGlobalVectorArray(Ids[9]));
-        Assert.Equal(new[] { 1.5f, 3 }, Shader.GetGlobalFloatArray(Ids[10]));
-        Assert.Equal(new[] { 2f, 3 }, Shader.GetGlobalFloatArray(Ids[11]));
-        Assert.Equal(new Vector4[] { Color.red, Color.green }, Shader.GetGlobalVectorArray(Ids[12]));
+        Assert.Equal(new Vector4[] { new Vector3(1, 2, 3), new Vector3(-4, 0, 6) }, Shader.GetGlobalVectorArray(Ids[9])[..2]);
+        Assert.Equal(new[] { 1.5f, 3 }, Shader.GetGlobalFloatArray(Ids[10])[..2]);
+        Assert.Equal(new[] { 2f, 3 }, Shader.GetGlobalFloatArray(Ids[11])[..2]);
+        Assert.Equal(new Vector4[] { Color.red, Color.green }, Shader.GetGlobalVectorArray(Ids[12])[..2]);
     }
 
     [Theory]
@@ -167,8 +167,10 @@ public class DeformAndShaderTests : SceneTest
         Engine.RunFrame(0.1f);
         m.EdgeWidth = 9;
         m.Seeds[1].transform.position = Vector3.one;
+        m.Seeds = m.Seeds.Append(m.Seeds[0]).ToArray();
         Engine.RunFrame(0.1f);
         Assert.Equal(follows ? 9 : 0.2f, Shader.GetGlobalFloat(Ids[2]));
         Assert.Equal(follows, Shader.GetGlobalVectorArray(Ids[9])[1] == (Vector4)Vector3.one);
+        Assert.Equal((follows ? 3 : 2, follows ? 1.5f : 0), (Shader.GetGlobalInt(Ids[8]), Shader.GetGlobalFloatArray(Ids[10])[2]));
     }
 }
