@@ -49,6 +49,8 @@ public class LoftSurface : MonoBehaviour {
     }
 
     private void Setup() {
+        // Setup runs again on each gizmo redraw, so the mesh from the last call is destroyed first.
+        if (mesh != null) DestroyImmediate(mesh);
         mesh = new Mesh();
         mesh.name = "Lofted Surface";
         bezierCurve = GetComponent<BezierCurve>();

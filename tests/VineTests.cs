@@ -116,8 +116,11 @@ public class VineTests : SceneTest
         var go = Make<LoftSurface>();
         G<LoftSurface>(go).DrawWireframe = G<LoftSurface>(go).DrawNormals = true;
         go.transform.position = Vector3.right;
+        Run(1);
+        var old = G<MeshFilter>(go).sharedMesh;
         go.SendMessage("OnDrawGizmosSelected");
         var mesh = G<MeshFilter>(go).sharedMesh;
+        Assert.True(old == null);
         Assert.Same(mesh, Gizmos.Calls.Single(g => g.kind == "WireMesh").mesh);
         var rays = Gizmos.Calls.Where(g => g.kind == "Ray").ToArray();
         Assert.Equal(new[] { 32, 32 }, new[] { rays.Length, Gizmos.Calls.Count(g => g.kind == "Sphere") });
