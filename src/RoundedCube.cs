@@ -35,6 +35,8 @@ public class RoundedCube : MonoBehaviour
     }
 
     private void SetupMesh() {
+        // Awake and OnEnable both set up a mesh, so the one from Awake is destroyed first.
+        if (mesh != null) DestroyImmediate(mesh);
         mesh = new Mesh();
         GetComponent<MeshFilter>().mesh = mesh;
         mesh.name = "Procedural Bush";
