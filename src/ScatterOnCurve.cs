@@ -60,9 +60,10 @@ public class ScatterOnCurve : MonoBehaviour {
         bezierCurve = GetComponent<BezierCurve>();
 
         // mat is the same Material asset as the inspector field, so instancing is switched on for
-        // every user of it.
+        // every user of it. With no material given yet, mat stays null until the first draw after
+        // one is.
         mat = Material;
-        mat.enableInstancing = true;
+        if (mat != null) mat.enableInstancing = true;
     }
 
     private void SetupRandomNumbers() {
@@ -82,6 +83,7 @@ public class ScatterOnCurve : MonoBehaviour {
         if (Instances == 0) {
             return;
         }
+        if (mat == null) SetupMeshAndMaterial();
 
         // The clamp runs after the zero check, so a negative count goes through it and becomes 0.
         Instances = Mathf.Clamp(Instances, 0, MAX_INSTANCES);

@@ -149,6 +149,16 @@ public class VineTests : SceneTest
         Assert.Equal(R(Matrix4x4.TRS(pos, rot, Vector3.one * 1.4f)), R(call.matrices[1]));
     }
 
+    [Fact]
+    public void ScatterOnCurve_DrawsWithAMaterialGivenAfterItWasAdded()
+    {
+        Application.isPlaying = false;
+        var s = new GameObject("vine").AddComponent<ScatterOnCurve>();
+        (s.Material, s.Instances) = (new Material(Shader.Find("Leaf")), 3);
+        Run(2);
+        Assert.True(Graphics.Calls.Single().material == s.Material && s.Material.enableInstancing);
+    }
+
     [Theory]
     [InlineData(0, 0)]
     [InlineData(-5, 0)]
