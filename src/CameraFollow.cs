@@ -28,6 +28,11 @@ public class CameraFollow : MonoBehaviour
     float        heightAngle;
     float        rotationAngle;
     float        zoom;
+    // internal state for smoothing params, kept between frames
+    Vector3      velPos;
+    float        velHeight;
+    float        velRot;
+    float        velZoom;
     /// <summary>
     /// Fixed distance from the target along the view direction; orthographicSize sets framing, so
     /// this only affects clipping.
@@ -87,12 +92,6 @@ public class CameraFollow : MonoBehaviour
     
     void SmoothFollow()
     {
-        // internal state for smoothing params
-        Vector3 velPos = Vector3.zero;
-        float velHeight = 0;
-        float velRot = 0;
-        float velZoom = 0;
-
         pos             = Vector3.SmoothDamp(pos, Target.transform.position, ref velPos, SmoothTime, MaxMoveSpeed);
         // The angle variants take the shortest way around, so 350 to 10 degrees moves 20 degrees,
         // not 340.
