@@ -28,7 +28,7 @@ public class BushCollision : MonoBehaviour {
                                                     spawnPosition,
                                                     rotation);
         // Forward and up offsets
-        newParticles.transform.Translate(newParticles.transform.forward * ForwardOffset);
+        newParticles.transform.Translate(Vector3.forward * ForwardOffset);
         newParticles.transform.Translate(Vector3.up * HeightOffset);
     }
 
@@ -41,11 +41,11 @@ public class BushCollision : MonoBehaviour {
     }
 
     /// <summary>
-    /// A burst happens only when the timer is negative. Each burst resets the timer to EmissionRate
-    /// seconds, and Update counts it down.
+    /// A burst happens only when the timer has run out, at zero or below. Each burst resets the
+    /// timer to EmissionRate seconds, and Update counts it down.
     /// </summary>
     public void OnPlayerControllerHit(ControllerColliderHit hit) {
-        if (emissionTimer >= 0) {
+        if (emissionTimer > 0) {
             return;
         }
         emissionTimer = EmissionRate;
