@@ -121,6 +121,8 @@ public class RoundedCube : MonoBehaviour
                 SetVertex(v++, x, 0, z);
             }
         }
+        // Cleared first, so the old triangles never point past a smaller vertex array.
+        mesh.Clear();
         mesh.vertices = verticies;
         mesh.normals = normals;
     }

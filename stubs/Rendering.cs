@@ -28,6 +28,9 @@ namespace UnityEngine
 
         public Bounds bounds { get; set; }
 
+        // Empties the vertices, normals and triangles.
+        public void Clear() => (verts, norms, tris) = (new Vector3[0], new Vector3[0], new int[0]);
+
         public void RecalculateBounds()
         {
             var b = new Bounds(verts.Length > 0 ? verts[0] : Vector3.zero, Vector3.zero);
