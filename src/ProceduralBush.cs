@@ -357,7 +357,8 @@ public class ProceduralBush : MonoBehaviour
         vertexCountCached = -1;
         batchDataList = new List<Tuple<Matrix4x4[], int, MaterialPropertyBlock>>();
 
-        // A new material is created on every setup call.
+        // A new material is created on every setup call, and the one from the last call destroyed.
+        if (leafMaterial != null) DestroyImmediate(leafMaterial);
         leafMaterial = new Material(LeafShader);
         leafMaterial.enableInstancing = true;
     }
