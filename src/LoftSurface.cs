@@ -59,14 +59,14 @@ public class LoftSurface : MonoBehaviour {
         int segments = bezierCurve.Segments;
         // The layout is one ring of Sides vertices per segment boundary, plus two centre points.
         // For example, Sides=6 and Segments=4 give 6*5+2=32 vertices.
-        int ringCount = Sides * (segments + 1) + 2;
-        vertices = new Vector3[ringCount];
-        normals = new Vector3[ringCount];
+        int vertexCount = Sides * (segments + 1) + 2;
+        vertices = new Vector3[vertexCount];
+        normals = new Vector3[vertexCount];
 
         int quadCount = Sides * bezierCurve.Segments;
         // Each cap is a fan of Sides triangles, and there are two caps, so Sides*2.
-        int bottomCapTris = Sides * 2;
-        triangles = new int[quadCount * 6 + bottomCapTris * 3];
+        int capTris = Sides * 2;
+        triangles = new int[quadCount * 6 + capTris * 3];
 
     }
 
@@ -162,24 +162,24 @@ public class LoftSurface : MonoBehaviour {
         }
 
         // BOT CAP
-        int bOTCapCenterIndex = vertices.Length - 2;
+        int bottomCapCenterIndex = vertices.Length - 2;
         // This is the first vertex of the last ring, the ring just before the two centre points.
-        int bOTCapBaseOffset = bOTCapCenterIndex - Sides;
-        t = SetTri(t, bOTCapCenterIndex - 1, bOTCapBaseOffset, bOTCapCenterIndex);
+        int bottomCapBaseOffset = bottomCapCenterIndex - Sides;
+        t = SetTri(t, bottomCapCenterIndex - 1, bottomCapBaseOffset, bottomCapCenterIndex);
         for (int i = 0; i < Sides - 1; i++) {
-            t = SetTri(t, bOTCapBaseOffset + 1, bOTCapCenterIndex, bOTCapBaseOffset);
-            bOTCapBaseOffset += 1;
+            t = SetTri(t, bottomCapBaseOffset + 1, bottomCapCenterIndex, bottomCapBaseOffset);
+            bottomCapBaseOffset += 1;
         }
 
         // TOP CAP
-        int tOPCapCenterIndex = vertices.Length - 1;
+        int topCapCenterIndex = vertices.Length - 1;
         v0 = 0;
         for (int i = 0; i < Sides - 1; i++) {
-            t = SetTri(t, v0, tOPCapCenterIndex, v0 + 1);
+            t = SetTri(t, v0, topCapCenterIndex, v0 + 1);
             v0 += 1;
         }
 
-        t = SetTri(t, v0, tOPCapCenterIndex, 0);
+        t = SetTri(t, v0, topCapCenterIndex, 0);
 
         mesh.triangles = triangles;
     }
