@@ -85,10 +85,6 @@ public class LoftSurface : MonoBehaviour {
 
     void GenerateVertices() {
         int segments = bezierCurve.Segments;
-        Vector3 basePos = bezierCurve.Base;
-        Vector3 mid1Pos = bezierCurve.Mid1;
-        Vector3 mid2Pos = bezierCurve.Mid2;
-        Vector3 tipPos = bezierCurve.Tip;
         int v = 0;
 
         for (int seg = 0; seg <= segments; seg++) {
