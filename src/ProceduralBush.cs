@@ -162,10 +162,10 @@ public class ProceduralBush : MonoBehaviour
         SetMaterialProperties();
 
         // Draw leaves in each batch
-        int cumulative = 0;
+        int subMeshIndex = 0;
         foreach (var (matrices, count, mpb) in batchDataList)
         {
-            Graphics.DrawMeshInstanced(LeafMesh, cumulative, leafMaterial, matrices, count, mpb);
+            Graphics.DrawMeshInstanced(LeafMesh, subMeshIndex, leafMaterial, matrices, count, mpb);
         }
     }
 
@@ -203,10 +203,10 @@ public class ProceduralBush : MonoBehaviour
         // Create batch data
         int batchCount = indexEnd - indexStart;
         Matrix4x4[] matrices = new Matrix4x4[batchCount];
-        Vector4[] uv1 = new Vector4[batchCount];
-        Vector4[] uv2 = new Vector4[batchCount];
-        Vector4[] uv3 = new Vector4[batchCount];
-        Vector4[] uv4 = new Vector4[batchCount];
+        Vector4[] springTips = new Vector4[batchCount];
+        Vector4[] summerTips = new Vector4[batchCount];
+        Vector4[] autumnTips = new Vector4[batchCount];
+        Vector4[] winterTips = new Vector4[batchCount];
         MaterialPropertyBlock mpb = new MaterialPropertyBlock();
 
         // Set new values for each leaf
@@ -231,8 +231,8 @@ public class ProceduralBush : MonoBehaviour
             Vector3 position = transform.TransformPoint(vertex);
             // The offset is perpendicular to the normal, in the random direction set by rot2.
             // PositionJitter 1 moves a leaf 0.1 units.
-            float scaled_jitter = PositionJitter * 0.1f;
-            Vector3 offset = rot1 * rot2 * Vector3.up * scaled_jitter;
+            float scaledJitter = PositionJitter * 0.1f;
+            Vector3 offset = rot1 * rot2 * Vector3.up * scaledJitter;
             Vector3 finalPosition = position + offset;
 
             // Rotation is the position's rot vector with the main bush's rot vector.
@@ -244,16 +244,16 @@ public class ProceduralBush : MonoBehaviour
             matrices[j] = Matrix4x4.TRS(finalPosition, finalRotation, finalScale);
             // One random value picks the blend point in every season, so a leaf keeps the same
             // relative tint all year.
-            uv1[j] = Color.Lerp(SpringTipA, SpringTipB, rngVal);
-            uv2[j] = Color.Lerp(SummerTipA, SummerTipB, rngVal);
-            uv3[j] = Color.Lerp(AutumnTipA, AutumnTipB, rngVal);
-            uv4[j] = Color.Lerp(WinterTipA, WinterTipB, rngVal);
+            springTips[j] = Color.Lerp(SpringTipA, SpringTipB, rngVal);
+            summerTips[j] = Color.Lerp(SummerTipA, SummerTipB, rngVal);
+            autumnTips[j] = Color.Lerp(AutumnTipA, AutumnTipB, rngVal);
+            winterTips[j] = Color.Lerp(WinterTipA, WinterTipB, rngVal);
         }
 
-        mpb.SetVectorArray("_SpringTip", uv1);
-        mpb.SetVectorArray("_SummerTip", uv2);
-        mpb.SetVectorArray("_AutumnTip", uv3);
-        mpb.SetVectorArray("_WinterTip", uv4);
+        mpb.SetVectorArray("_SpringTip", springTips);
+        mpb.SetVectorArray("_SummerTip", summerTips);
+        mpb.SetVectorArray("_AutumnTip", autumnTips);
+        mpb.SetVectorArray("_WinterTip", winterTips);
 
         // Return new matrices in tuple
         return new Tuple<Matrix4x4[], int, MaterialPropertyBlock>(matrices, batchCount, mpb);
@@ -339,11 +339,11 @@ public class ProceduralBush : MonoBehaviour
 
         UnityEngine.Random.InitState(gameObject.GetInstanceID());
 
-        this.rng = new float[MAX_INSTANCES];
+        rng = new float[MAX_INSTANCES];
 
         for (int i = 0; i < MAX_INSTANCES; i++)
         {
-            this.rng[i] = UnityEngine.Random.value;
+            rng[i] = UnityEngine.Random.value;
         }
 
         UnityEngine.Random.state = curState;
