@@ -34,8 +34,8 @@ public class BezierCurve : MonoBehaviour
         for (int i = 0; i < Segments; i++)
         {
             // Two ends per segment; with 4 segments t runs 0, 0.25, 0.5, 0.75 and tt ends at 1.
-            float t = (float)i / (float)Segments;
-            float tt = (float)(i+1) / (float)Segments;
+            float t = (float)i / Segments;
+            float tt = (float)(i+1) / Segments;
             Vector3 from = Bezier(Base, Mid1, Mid2, Tip, t);
             Vector3 to = Bezier(Base, Mid1, Mid2, Tip, tt);
 
@@ -77,7 +77,7 @@ public class BezierCurve : MonoBehaviour
         return a + b + c + d;
     }
 
-    /// Tangent as first derivative of the cubic quation
+    /// Tangent as first derivative of the cubic equation
     public Vector3 Tangent(Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3, float t)
     {
         Vector3 a = 3 * Mathf.Pow((1 - t), 2) * (p1 - p0);
