@@ -20,9 +20,9 @@ public class BushCollision : MonoBehaviour {
     }
 
 
-    private void SpawnLeafParticles(Vector3 spawnPosition, Vector3 playerPosiion) {
+    private void SpawnLeafParticles(Vector3 spawnPosition, Vector3 playerPosition) {
         // Angle of the particle spawner
-        Quaternion rotation = Quaternion.LookRotation(playerPosiion - spawnPosition);
+        Quaternion rotation = Quaternion.LookRotation(playerPosition - spawnPosition);
 
         ParticleSystem newParticles = Instantiate(LeafParticles,
                                                     spawnPosition,
