@@ -205,10 +205,9 @@ public class Maze : MonoBehaviour
     GameObject CreateBoundary(string          name, Transform parent, Vector3 position,
                              Vector3         size)
     {
-        var pos = position;
         // Boundary must carry RoundedCube, BoxCollider and ProceduralBush components, or the calls
         // below throw.
-        var b = Instantiate(Boundary, pos, Quaternion.identity);
+        var b = Instantiate(Boundary, position, Quaternion.identity);
         // Six subdivisions per unit; a side of 4 gets 24 and one of 1 gets 6.
         const int kSubDiv = 6;
         b.name = name;
@@ -227,9 +226,9 @@ public class Maze : MonoBehaviour
         var rc = b.GetComponent<RoundedCube>();
         rc.Roundness = 2;
         rc.ForceUpdate();
-        var vc = b.GetComponent<ProceduralBush>();
-        vc.Flatten = 0.8f;
-        vc.ForceUpdate();
+        var bush = b.GetComponent<ProceduralBush>();
+        bush.Flatten = 0.8f;
+        bush.ForceUpdate();
 
         return b;
     }
