@@ -116,9 +116,9 @@ public class ScatterOnCurve : MonoBehaviour {
             Quaternion rot = transform.rotation * alignRotation * rotationOffset * randomRotOffset;
             // The curve position is local, so it is converted to world space. Matrices passed to
             // DrawMeshInstanced are in world space.
-            Vector3 randomOffset = transform.TransformPoint(bezierCurve.PositionAt(t));
+            Vector3 pointOnCurve = transform.TransformPoint(bezierCurve.PositionAt(t));
             Vector3 localOffset = rot * Vector3.Lerp(OffsetBase, OffsetTip, t);
-            Vector3 pos = randomOffset + localOffset;
+            Vector3 pos = pointOnCurve + localOffset;
             Vector3 scale = Vector3.one * Mathf.Lerp(ScaleBase, ScaleTip, t);
 
             matrices[i] = Matrix4x4.TRS(pos, rot, scale);
