@@ -101,7 +101,7 @@ public class VineWall : MonoBehaviour
     void AnimateBarriers()
     {
         // Sliding barriers 
-        const float viewPort = 2;
+        const float closedWidth = 2;
         const float multi = 1.5f;
 
         // The 1.5 factor finishes the slide at Open 2/3. For example, Open 0.4 becomes 0.6, giving
@@ -110,21 +110,21 @@ public class VineWall : MonoBehaviour
 
         Vector3 size = BarrierRight.size;
 
-        size.x = Mathf.Lerp(viewPort, 0, functionalOpen);
+        size.x = Mathf.Lerp(closedWidth, 0, functionalOpen);
 
-        Vector3 centre = BarrierRight.center;
-        Vector3 barrierCentreB = BarrierLeft.center;
+        Vector3 centreRight = BarrierRight.center;
+        Vector3 centreLeft = BarrierLeft.center;
 
         // The outer edges stay at ±1 while the inner edges slide outward. The right barrier spans
         // [-1, 1] when closed, [0.2, 1] at 0.6, and [1, 1] when open.
-        centre.x = Mathf.Lerp(0, viewPort / 2, functionalOpen);
-        barrierCentreB.x = Mathf.Lerp(0, -viewPort / 2, functionalOpen);
+        centreRight.x = Mathf.Lerp(0, closedWidth / 2, functionalOpen);
+        centreLeft.x = Mathf.Lerp(0, -closedWidth / 2, functionalOpen);
 
         BarrierRight.size = size;
-        BarrierRight.center = centre;
+        BarrierRight.center = centreRight;
 
         BarrierLeft.size = size;
-        BarrierLeft.center = barrierCentreB;
+        BarrierLeft.center = centreLeft;
     }
 
     /// <summary>
