@@ -12,7 +12,7 @@ public class RoundedCube : MonoBehaviour
     public int Roundness;
 
     Vector3Int subdivisions;
-    Vector3[] verticies;
+    Vector3[] vertices;
     Vector3[] normals;
     Mesh mesh;
 
@@ -58,19 +58,19 @@ public class RoundedCube : MonoBehaviour
         // With every Subdivisions of 1, Roundness is forced to 0.
         Roundness = Mathf.Clamp(Roundness, 0, Mathf.Max(Mathf.Min(Subdivisions.x, Subdivisions.y, Subdivisions.z) / 2));
 
-        GenerateVerticies();
+        GenerateVertices();
         GenerateTriangles();
         CenterMesh();
     }
 
     // Move center to the middle of the cube
     private void CenterMesh() {
-        for (int i = 0; i < verticies.Length; i++) {
-            verticies[i].x -= Size.x / 2f;
-            verticies[i].y -= Size.y / 2f;
-            verticies[i].z -= Size.z / 2f;
+        for (int i = 0; i < vertices.Length; i++) {
+            vertices[i].x -= Size.x / 2f;
+            vertices[i].y -= Size.y / 2f;
+            vertices[i].z -= Size.z / 2f;
         }
-        mesh.vertices = verticies;
+        mesh.vertices = vertices;
         mesh.RecalculateBounds();
     }
 
@@ -81,15 +81,15 @@ public class RoundedCube : MonoBehaviour
      * - Faces, with inner vertices depending on subdivision amount. 
      */
 
-    void GenerateVerticies() {
+    void GenerateVertices() {
         int cornerVertices = 8;
         // For subdivisions (2,2,2), this gives 8 corners, (6-3)*4=12 edge vertices and 3
         // face-interior vertices per face pair. That is 8+12+3*2=26 vertices in total.
         int edgeVertices = (subdivisions.x + subdivisions.y + subdivisions.z - 3) * 4;
         int faceVertices = (subdivisions.x - 1) * (subdivisions.y - 1) + (subdivisions.x - 1) * (subdivisions.z - 1) + (subdivisions.y - 1) * (subdivisions.z - 1);
 
-        verticies = new Vector3[cornerVertices + edgeVertices + faceVertices * 2];
-        normals = new Vector3[verticies.Length];
+        vertices = new Vector3[cornerVertices + edgeVertices + faceVertices * 2];
+        normals = new Vector3[vertices.Length];
 
         int v = 0;
         // The side walls are stored as horizontal rings, one per y level, going x along z=0, then
@@ -123,13 +123,13 @@ public class RoundedCube : MonoBehaviour
         }
         // Cleared first, so the old triangles never point past a smaller vertex array.
         mesh.Clear();
-        mesh.vertices = verticies;
+        mesh.vertices = vertices;
         mesh.normals = normals;
     }
 
     void SetVertex(int i, float x, float y, float z) {
         Vector3 inner, outer;
-        verticies[i] = outer = VertexPosition(x, y, z);
+        vertices[i] = outer = VertexPosition(x, y, z);
 
         inner = outer;
 
@@ -158,14 +158,14 @@ public class RoundedCube : MonoBehaviour
         // With no rounding, the normal points away from the box centre. The vertex then stays in
         // place, because roundingOffset is zero.
         if (Roundness == 0) {
-            normals[i] = (verticies[i] - new Vector3(Size.x / 2, Size.y / 2, Size.z / 2)).normalized;
+            normals[i] = (vertices[i] - new Vector3(Size.x / 2, Size.y / 2, Size.z / 2)).normalized;
         } else {
-            normals[i] = (verticies[i] - inner).normalized;
+            normals[i] = (vertices[i] - inner).normalized;
         }
 
-        verticies[i] = new Vector3(inner.x + normals[i].x * roundingOffset.x,
-                                    inner.y + normals[i].y * roundingOffset.y,
-                                    inner.z + normals[i].z * roundingOffset.z);
+        vertices[i] = new Vector3(inner.x + normals[i].x * roundingOffset.x,
+                                   inner.y + normals[i].y * roundingOffset.y,
+                                   inner.z + normals[i].z * roundingOffset.z);
     }
 
     Vector3 VertexPosition(float x, float y, float z) {
@@ -229,7 +229,7 @@ public class RoundedCube : MonoBehaviour
     int GenerateBottomFaceTriangles(int[] triangles, int t, int ringSize) {
         int v = 1;
         // The bottom face's inner vertices are the final (x-1)*(z-1) entries of the vertex array.
-        int vMid = verticies.Length - (subdivisions.x - 1) * (subdivisions.z - 1);
+        int vMid = vertices.Length - (subdivisions.x - 1) * (subdivisions.z - 1);
         t = SetQuad(triangles, t, ringSize - 1, vMid, 0, 1);
         for (int x = 1; x < subdivisions.x - 1; x++, v++, vMid++) {
             t = SetQuad(triangles, t, vMid, vMid + 1, v, v + 1);
@@ -274,7 +274,7 @@ public class RoundedCube : MonoBehaviour
         }
 
         if (DrawNormals) {
-            for (int i = 0; i < verticies.Length; i++) {
+            for (int i = 0; i < vertices.Length; i++) {
                 float normalSize = 0.5f;
                 Vector3 normalDir = mesh.normals[i];
                 Gizmos.color = new Color(Mathf.Abs(normalDir.x), Mathf.Abs(normalDir.y), Mathf.Abs(normalDir.z), 1f);
