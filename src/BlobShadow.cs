@@ -7,18 +7,18 @@ public class BlobShadow : MonoBehaviour
     public float RaycastDistance = 100;
     public float ShadowOffset = 0.1f;
 
-    Transform t;
+    Transform shadowTransform;
 
     private void Start()
     {
-        t = ShadowPlane.transform;
+        shadowTransform = ShadowPlane.transform;
     }
 
     // Update is called once per frame
     void Update()
     {
         // Snaps to the parent first so the plane follows even when no ray hits.
-        t.position = transform.parent.position; 
+        shadowTransform.position = transform.parent.position; 
 
         float closest = RaycastDistance;
 
