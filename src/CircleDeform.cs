@@ -63,12 +63,12 @@ public class CircleDeform : MonoBehaviour
 
         // Amount is a percentage of one full turn per unit x; 25 at x 1 gives 90 degrees.
         float theta = (Amount / 100) * ovMid.x * Mathf.PI * 2f;
-        Vector3 r2 = Quaternion.AngleAxis(theta * Mathf.Rad2Deg, Vector3.up) * relPos;
+        Vector3 rotatedPos = Quaternion.AngleAxis(theta * Mathf.Rad2Deg, Vector3.up) * relPos;
         
         Vector3 v;
-        v.x = Mathf.Sin(theta) * Radius + r2.x;
+        v.x = Mathf.Sin(theta) * Radius + rotatedPos.x;
         v.y = ov.y;
-        v.z = Mathf.Cos(theta) * Radius + r2.z;
+        v.z = Mathf.Cos(theta) * Radius + rotatedPos.z;
         
         vertices[i] = v;
     }
