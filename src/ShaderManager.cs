@@ -94,17 +94,17 @@ public class ShaderManager : MonoBehaviour
 
         for (var i = 0; i < seedCount; i++)
         {
-            var g = Seeds[i];
+            var seed = Seeds[i];
             // Each entry in Seeds must carry a SeedItem; a null entry or a missing component
             // throws here.
-            var si = g.GetComponent<SeedItem>();
+            var seedItem = seed.GetComponent<SeedItem>();
             
-            seedPositions[i] = g.transform.position;
-            seedRadii[i] = si.Radius;
+            seedPositions[i] = seed.transform.position;
+            seedRadii[i] = seedItem.Radius;
             // The season enum is sent as its integer value stored in a float, because the shader
             // array is float-typed.
-            seedSeasons[i] = (int)si.SeedSeason;
-            seedOutlineColors[i] = si.EdgeColor;
+            seedSeasons[i] = (int)seedItem.SeedSeason;
+            seedOutlineColors[i] = seedItem.EdgeColor;
         }
       
         // Unity fixes a global array's length at its first upload, so the arrays go up at their
