@@ -46,7 +46,7 @@ public class PlayerController : MonoBehaviour
         animationTimer = 0;
     }
 
-    // Every fram, check for input then move in that direction
+    // Every frame, check for input then move in that direction
     private void Update()
     {
         // Only get input if movement functionality is enabled
@@ -111,7 +111,7 @@ public class PlayerController : MonoBehaviour
         {
             inputDirection = GetMouseDirection();
 
-            // If a direciton was found, ensure player is also facing that direction
+            // If a direction was found, ensure player is also facing that direction
             if (inputDirection != Vector3.zero)
             {
                 UpdatePlayerFacingDirection();
@@ -176,7 +176,7 @@ public class PlayerController : MonoBehaviour
         return Quaternion.AngleAxis(-camFollow.RotationAngle, Vector3.up) * moveDirection;
     }
 
-    // Check for cube or ledge infront of the player
+    // Check for cube or ledge in front of the player
     // to prevent player from walking off edges.
     bool CheckEdge()
     {
@@ -228,7 +228,7 @@ public class PlayerController : MonoBehaviour
         heldItem = null;
     }
 
-    // Align transform.forward with input direciton
+    // Align transform.forward with input direction
     void UpdatePlayerFacingDirection() {
         transform.forward = inputDirection;
     }

@@ -26,7 +26,7 @@ public class Sidewinder
                 bool eastBoundary = cell.East == null;
                 bool northBoundary = cell.North == null;
 
-                // Randomly close out the current run and punch trough to the north.
+                // Randomly close out the current run and punch through to the north.
                 // if we hit the eastern edge, we must close out the run.
                 if (eastBoundary || (!northBoundary && Random.Range(0, maxRun - 1) == 0))
                 {
