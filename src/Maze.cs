@@ -193,9 +193,9 @@ public class Maze : MonoBehaviour
         // Only cells on the shortest path to the exit get a step number.
         if (_grid.Distances.Cells.Contains(cell))
         {
-            var o = Instantiate(TextCounter, go.transform);
+            var counter = Instantiate(TextCounter, go.transform);
             int count = _grid.Distances[cell];
-            o.GetComponent<TextCounter>().SetText(count.ToString());
+            counter.GetComponent<TextCounter>().SetText(count.ToString());
         }
 
 
